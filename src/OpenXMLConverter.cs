@@ -48,6 +48,8 @@ namespace OpenXMLConverter
         //---------------------------------------------------------------------
         public OpenXMLConverter()
         {
+            // 日本語判定で使うShift_JISを.NETで使えるようにする
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
         }
 
         //---------------------------------------------------------------------
