@@ -527,11 +527,11 @@ namespace OpenXMLConverter
         {
             string uri = "";
             XmlAttribute rIdAttr = hyperlinkNode.Attributes["r:id"];
-            // Returns an empty string when the hyperlink has no r:id or no external relationship
+            // Returns an empty string when the hyperlink has no r:id or no hyperlink relationship
             // has that id. Callers use the empty string to mean no a element.
-            if (rIdAttr != null && mainDocumentPart.ExternalRelationships != null)
+            if (rIdAttr != null && mainDocumentPart.HyperlinkRelationships != null)
             {
-                foreach (ExternalRelationship er in mainDocumentPart.ExternalRelationships)
+                foreach (HyperlinkRelationship er in mainDocumentPart.HyperlinkRelationships)
                 {
                     if (er.Id == rIdAttr.Value)
                     {

@@ -240,6 +240,17 @@ namespace OpenXMLConverter.Tests
         }
 
         [Fact]
+        public void External_hyperlink_becomes_a_href()
+        {
+            string path = Create(
+                P(R("See ") + "<w:hyperlink r:id=\"rIdL1\"><w:r><w:t>the site</w:t></w:r></w:hyperlink>" + R(".")),
+                relationships: main => main.AddHyperlinkRelationship(new Uri("http://example.com/a?b=1&c=2"), true, "rIdL1"));
+            Assert.Equal(
+                "<para id=\"1\">See <a href=\"http://example.com/a?b=1&amp;c=2\">the site</a>.</para>",
+                Body(Convert(path)));
+        }
+
+        [Fact]
         public void Em_chains_nest_and_are_dropped_when_every_child_has_the_same_types()
         {
             string bold = "<w:r><w:rPr><w:b/></w:rPr><w:t>b</w:t></w:r>";
