@@ -571,8 +571,8 @@ namespace OpenXMLConverter
                 return "";
             }
             // The note's text is flattened with all runs joined. TrimStart drops the leading space
-            // after the note mark.
-            return footnoteNode.InnerText.TrimStart();
+            // after the note mark, and the text is escaped, since the caller pastes it into markup.
+            return System.Security.SecurityElement.Escape(footnoteNode.InnerText.TrimStart());
         }
 
         //---------------------------------------------------------------------
@@ -599,7 +599,7 @@ namespace OpenXMLConverter
             {
                 return "";
             }
-            return footnoteNode.InnerText.TrimStart();
+            return System.Security.SecurityElement.Escape(footnoteNode.InnerText.TrimStart());
         }
 
         //---------------------------------------------------------------------
@@ -1163,10 +1163,10 @@ namespace OpenXMLConverter
             {
                 if (node.Name == "w:r")
                 {
-                    // BrInserted is carried in paraManage across calls. A page break seen in an
-                    // earlier run list is turned into a page element at the first run of the next
-                    // list that is processed. The number is consumed and the flag cleared, so each
-                    // break yields exactly one page element.
+                    // BrInserted is carried in paraManage across calls. A page break is turned
+                    // into a page element at the next run that is processed, in this list or in
+                    // the next one. The number is consumed and the flag cleared, so each break
+                    // yields exactly one page element.
                     if (paraManage.BrInserted)
                     {
                         // After the page element is written, this run's own lastRenderedPageBreak
@@ -1186,16 +1186,15 @@ namespace OpenXMLConverter
                             paraManage.Pagenum++;
                         }
                     }
-                    // A run whose br has w:type="page" ends the current list; a br with no type or
+                    // A run whose br has w:type="page" marks a pending page; a br with no type or
                     // another type is ignored.
                     string brVal = GetAttributeValue(node, "w:br","w:type");
                     if (brVal == "page")
                     {
                         paraManage.BrInserted = true;
-                        // The break leaves the loop, so the remaining runs and markers of this
-                        // list are not emitted for this paragraph. The text collected so far still
-                        // becomes a para in the mode 0 tail below.
-                        break;
+                        // The rest of this run is skipped; the following runs and markers of the
+                        // list are still emitted, after the page element.
+                        continue;
                     }
 
                     // The Japanese checks stop once the flag is set, which spares the encoding
@@ -1767,16 +1766,16 @@ namespace OpenXMLConverter
             {
                 // These wrapper elements are flattened: every run or formula inside them at any
                 // depth is added in document order, as if it were a direct child of the paragraph.
-                if (childNode.Name == "w:fldSimple" || childNode.Name == "w:ins" || childNode.Name == "w:moveTo" || childNode.Name == "w:sdtContent" || childNode.Name == "w:smartTag")
+                if (childNode.Name == "w:fldSimple" || childNode.Name == "w:ins" || childNode.Name == "w:moveTo" || childNode.Name == "w:sdt" || childNode.Name == "w:smartTag")
                 {
                     XmlNodeList rNodesInChildNode = childNode.SelectNodes(".//w:r|.//m:oMath", nsManager);
                     foreach (XmlNode rNode in rNodesInChildNode)
                     {
                         if (rNode.Name == "w:r")
                         {
-                            // For wrappers, TOC is looked for in a w:instrText that is a direct
-                            // child of the wrapper itself, not in the run being added.
-                            string innerXmlOfInstrText = GetInnerXml(childNode, "w:instrText");
+                            // For wrappers, TOC is looked for in the w:instrText of the run being
+                            // added.
+                            string innerXmlOfInstrText = GetInnerXml(rNode, "w:instrText");
                             // A field instruction that begins with TOC, after trimming, switches
                             // on table-of-contents mode. In that mode, internal hyperlinks become
                             // index paragraphs.
@@ -1917,7 +1916,7 @@ namespace OpenXMLConverter
                         }
                         if (rNode.Name == "w:r")
                         {
-                            string innerXmlOfInstrText = GetInnerXml(childNode, "w:instrText");
+                            string innerXmlOfInstrText = GetInnerXml(rNode, "w:instrText");
                             if (innerXmlOfInstrText.Trim().IndexOf("TOC") == 0)
                             {
                                 paraManage.TableOfContents = true;
@@ -1956,9 +1955,8 @@ namespace OpenXMLConverter
                 }
                 else if (childNode.Name == "m:oMathPara")
                 {
-                    // This collects every formula anywhere in the paragraph, not only those under
-                    // this oMathPara node.
-                    XmlNodeList oMathNodes = pNode.SelectNodes(".//m:oMath", nsManager);
+                    // This collects every formula under this oMathPara node.
+                    XmlNodeList oMathNodes = childNode.SelectNodes(".//m:oMath", nsManager);
                     foreach (XmlNode oMathNode in oMathNodes)
                     {
                         bool isInserted = false;

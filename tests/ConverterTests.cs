@@ -189,11 +189,13 @@ namespace OpenXMLConverter.Tests
         }
 
         [Fact]
-        public void Rendered_page_breaks_give_page_elements()
+        public void Page_breaks_and_rendered_breaks_give_page_elements_and_keep_later_text()
         {
             Assert.Equal(
-                "<para id=\"1\"><page pagenum=\"2\" />Next</para>",
+                "<para id=\"1\">Before<page pagenum=\"2\" />After</para>" +
+                "<para id=\"2\"><page pagenum=\"3\" />Next</para>",
                 ConvertBody(
+                    P("<w:r><w:t>Before</w:t></w:r><w:r><w:br w:type=\"page\"/></w:r><w:r><w:t>After</w:t></w:r>") +
                     P("<w:r><w:lastRenderedPageBreak/><w:t>Next</w:t></w:r>")));
         }
 
@@ -212,6 +214,18 @@ namespace OpenXMLConverter.Tests
                 "<para id=\"1\">a<footnote notenum=\"1\">First</footnote>" +
                 "b<annotation notenum=\"1\">End</annotation>" +
                 "c<footnote notenum=\"2\">Second</footnote></para>",
+                Body(Convert(path)));
+        }
+
+        [Fact]
+        public void Footnote_text_with_markup_characters_is_escaped()
+        {
+            string path = Create(
+                P(R("Noted") + "<w:r><w:footnoteReference w:id=\"1\"/></w:r>") + P(R("Next")),
+                footnotes: "<w:footnote w:id=\"1\"><w:p>" + R(" Smith &amp; Jones") + "</w:p></w:footnote>");
+            Assert.Equal(
+                "<para id=\"1\">Noted<footnote notenum=\"1\">Smith &amp; Jones</footnote></para>" +
+                "<para id=\"2\">Next</para>",
                 Body(Convert(path)));
         }
 
@@ -240,6 +254,16 @@ namespace OpenXMLConverter.Tests
         }
 
         [Fact]
+        public void TOC_field_inside_a_tracked_insertion_is_seen()
+        {
+            Assert.Equal(
+                "<para id=\"1\" type=\"index\" idref=\"2\">Intro</para><para id=\"2\">Intro</para>",
+                ConvertBody(
+                    P("<w:ins w:id=\"1\" w:author=\"a\" w:date=\"2020-01-01T00:00:00Z\">" + TocField + "</w:ins>" + TocLink) +
+                    Bookmarked));
+        }
+
+        [Fact]
         public void External_hyperlink_becomes_a_href()
         {
             string path = Create(
@@ -248,6 +272,25 @@ namespace OpenXMLConverter.Tests
             Assert.Equal(
                 "<para id=\"1\">See <a href=\"http://example.com/a?b=1&amp;c=2\">the site</a>.</para>",
                 Body(Convert(path)));
+        }
+
+        [Fact]
+        public void Inline_content_control_text_is_kept()
+        {
+            Assert.Equal(
+                "<para id=\"1\">Name: Taro</para>",
+                ConvertBody(P(R("Name: ") +
+                    "<w:sdt><w:sdtPr/><w:sdtContent><w:r><w:t>Taro</w:t></w:r></w:sdtContent></w:sdt>")));
+        }
+
+        [Fact]
+        public void Each_formula_is_written_once()
+        {
+            Assert.Equal(
+                "<para id=\"1\">x<em type=\"math\">a</em><em type=\"math\">b</em></para>",
+                ConvertBody(P(R("x") +
+                    "<m:oMath><m:r><m:t>a</m:t></m:r></m:oMath>" +
+                    "<m:oMathPara><m:oMath><m:r><m:t>b</m:t></m:r></m:oMath></m:oMathPara>")));
         }
 
         [Fact]
