@@ -84,9 +84,17 @@ namespace OpenXMLConverter.Tests
         [Fact]
         public void GetInfo_and_SetInfo_read_update_and_insert_in_order()
         {
-            using (OpenXMLConverter converter = Converted(Create(P(R("x")), core: Core)))
+            string path = Create(P(R("x")), core: Core,
+                extended: "<Manager>Boss</Manager>",
+                custom: "<property fmtid=\"{D5CDD505-2E9C-101B-9397-08002B2CF9AE}\" pid=\"2\" name=\"リファレンス\">" +
+                    "<vt:lpwstr>ref-1</vt:lpwstr></property>");
+            using (OpenXMLConverter converter = Converted(path))
             {
                 Assert.Equal("Report", converter.GetInfo("dc:title"));
+                Assert.Equal("Boss", converter.GetInfo("dc:publisher"));
+                Assert.Equal("ref-1", converter.GetInfo("dc:relation"));
+                Assert.Equal("application/vnd.openxmlformats-officedocument.wordprocessingml.document",
+                    converter.GetInfo("dc:format"));
 
                 converter.SetInfo("dc:title", "Changed");
                 Assert.Equal("Changed", converter.GetInfo("dc:title"));
