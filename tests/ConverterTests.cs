@@ -126,13 +126,10 @@ namespace OpenXMLConverter.Tests
         [Fact]
         public void Language_is_ja_for_Japanese_text_and_en_otherwise()
         {
-            using (OpenXMLConverter ja = Converted(Create(P(R("日本語の文書")))))
-            using (OpenXMLConverter en = Converted(Create(P(R("An English document")))))
-            {
-                Assert.Equal("ja", ja.GetInfo("dc:language"));
-                Assert.Equal("en", en.GetInfo("dc:language"));
-            }
-            Assert.Equal("<para id=\"1\">日本語の文書</para>", ConvertBody(P(R("日本語の文書"))));
+            string ja = Convert(Create(P(R("日本語の文書"))));
+            Assert.Contains("<dc:language>ja</dc:language>", ja);
+            Assert.Equal("<para id=\"1\">日本語の文書</para>", Body(ja));
+            Assert.Contains("<dc:language>en</dc:language>", Convert(Create(P(R("An English document")))));
         }
 
         [Fact]
