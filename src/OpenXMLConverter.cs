@@ -207,6 +207,7 @@ namespace OpenXMLConverter
             Open(filename);
 
             // Word文書をSBTif変換する
+            isJapaneseDocument = false;
             sbtifXmlDocument = CreateSBF();
 
             // Word文書ファイルを閉じる

@@ -126,10 +126,19 @@ namespace OpenXMLConverter.Tests
         [Fact]
         public void Language_is_ja_for_Japanese_text_and_en_otherwise()
         {
-            string ja = Convert(Create(P(R("日本語の文書"))));
-            Assert.Contains("<dc:language>ja</dc:language>", ja);
-            Assert.Equal("<para id=\"1\">日本語の文書</para>", Body(ja));
-            Assert.Contains("<dc:language>en</dc:language>", Convert(Create(P(R("An English document")))));
+            string japanese = Create(P(R("日本語の文書")));
+            string output = Path.ChangeExtension(japanese, ".xml");
+            using (OpenXMLConverter converter = new OpenXMLConverter())
+            {
+                converter.ConvertToSBF(japanese);
+                converter.SaveAs(output);
+                Assert.Equal("ja", converter.GetInfo("dc:language"));
+                Assert.Equal("<para id=\"1\">日本語の文書</para>", Body(File.ReadAllText(output)));
+
+                // 同じインスタンスで続けて英語の文書を変換しても、前の判定は残らない
+                converter.ConvertToSBF(Create(P(R("An English document"))));
+                Assert.Equal("en", converter.GetInfo("dc:language"));
+            }
         }
 
         [Fact]
