@@ -26,11 +26,10 @@ namespace OpenXMLConverter
             "http://purl.org/dc/elements/1.1/";
 
         /// <summary>
-        /// This differs from dcterms only by https versus http. To an XML parser they are two
-        /// unrelated namespaces.
+        /// This is the same namespace as dcterms, under the dcq prefix used in the output.
         /// </summary>
         public static readonly string dcq =
-            "https://purl.org/dc/terms/";
+            "http://purl.org/dc/terms/";
 
         public static readonly string dcterms =
             "http://purl.org/dc/terms/";

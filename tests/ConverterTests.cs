@@ -71,6 +71,9 @@ namespace OpenXMLConverter.Tests
 
             Assert.Contains("<dc:title>Report</dc:title>", sbtif);
             Assert.Contains("<dc:creator>Hanako</dc:creator>", sbtif);
+            // dcq要素はDublin Core termsの名前空間に入る
+            Assert.Contains(" xmlns:dcq=\"http://purl.org/dc/terms/\"><info>", sbtif);
+            Assert.Contains("<dcq:created>", sbtif);
             Assert.Contains("<header>Page header</header>", sbtif);
             Assert.Equal(
                 "<para id=\"1\" type=\"title\">Report</para>" +
