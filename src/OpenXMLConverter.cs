@@ -2544,8 +2544,8 @@ namespace OpenXMLConverter
             // The namespace declarations are added as plain attributes named xmlns:dc and
             // xmlns:dcq. They appear on the root when it is serialized, while the dc: and dcq:
             // elements carry their own namespace URIs.
-            attrList.Add(new MyXmlAttribute("xmlns:dc", "http://purl.org/dc/elements/1.1/"));
-            attrList.Add(new MyXmlAttribute("xmlns:dcq", "http://purl.org/dc/terms/"));
+            attrList.Add(new MyXmlAttribute("xmlns:dc", XmlSchemas.dc));
+            attrList.Add(new MyXmlAttribute("xmlns:dcq", XmlSchemas.dcq));
             XmlNode newSbtifNode = CreateXmlNode(xmlDoc, "sbtif", "", null, attrList);
             // The root is attached to the document only after its attributes are set, since
             // CreateXmlNode was given no parent.
