@@ -648,22 +648,22 @@ namespace OpenXMLConverter
                     XmlAttribute valAttribute = outlineLvlNode.Attributes["w:val"];
                     if (valAttribute != null)
                     {
-                        string typeOfStyleLebel = valAttribute.Value;
+                        string typeOfStyleLevel = valAttribute.Value;
                         // outlineLvl counts from 0, so 0 to 3 map to h1 to h4. Level 4 and deeper
                         // give no heading type.
-                        if (typeOfStyleLebel == "0")
+                        if (typeOfStyleLevel == "0")
                         {
                             typeOfStyle = "h1";
                         }
-                        else if (typeOfStyleLebel == "1")
+                        else if (typeOfStyleLevel == "1")
                         {
                             typeOfStyle = "h2";
                         }
-                        else if (typeOfStyleLebel == "2")
+                        else if (typeOfStyleLevel == "2")
                         {
                             typeOfStyle = "h3";
                         }
-                        else if (typeOfStyleLebel == "3")
+                        else if (typeOfStyleLevel == "3")
                         {
                             typeOfStyle = "h4";
                         }
@@ -1469,7 +1469,7 @@ namespace OpenXMLConverter
         {
             ArrayList emTypeList = new ArrayList();
             bool SameElementFlag = true;
-            bool firstSpetFlag = false;
+            bool firstStepFlag = false;
             foreach (XmlNode node in paraNode.ChildNodes)
             {
                 XmlNodeList emNodes = node.SelectNodes(".//em");
@@ -1503,7 +1503,7 @@ namespace OpenXMLConverter
                     // The first top-level em's set of types becomes the reference set. Every later
                     // em must match it exactly after sorting; order is ignored and duplicates
                     // count. For example, bold>italic matches italic>bold, but not bold alone.
-                    if (firstSpetFlag == false)
+                    if (firstStepFlag == false)
                     {
                         if (emNode.Attributes["type"] != null)
                         {
@@ -1529,7 +1529,7 @@ namespace OpenXMLConverter
                                 }
                             }
                             emTypeList.Sort();
-                            firstSpetFlag = true;
+                            firstStepFlag = true;
                         }
                     }
                     else
@@ -1659,11 +1659,11 @@ namespace OpenXMLConverter
         /// <param name="pPrNode">w:pPr要素ノード</param>
         /// <returns></returns>
         //---------------------------------------------------------------------
-        private void GetInlienElementList(XmlNode pPrNode, ref ArrayList inlineEmelentList)
+        private void GetInlineElementList(XmlNode pPrNode, ref ArrayList inlineElementList)
         {
 
             // The paragraph mark's run properties are read, first from its character style and
-            // then directly. Categories are added to inlineEmelentList only when not already
+            // then directly. Categories are added to inlineElementList only when not already
             // present.
             XmlNode childNode = pPrNode.SelectSingleNode("w:rPr", nsManager);
             if (childNode == null)
@@ -1690,63 +1690,63 @@ namespace OpenXMLConverter
                         // or 0 still adds the type.
                         if (childRPrNode.SelectNodes("w:i", nsManager).Count > 0)
                         {
-                            inlineEmelentList.Add("italic");
+                            inlineElementList.Add("italic");
                         }
                         if (childRPrNode.SelectNodes("w:b", nsManager).Count > 0)
                         {
-                            inlineEmelentList.Add("bold");
+                            inlineElementList.Add("bold");
                         }
                         if (childRPrNode.SelectNodes("w:u", nsManager).Count > 0)
                         {
-                            inlineEmelentList.Add("under");
+                            inlineElementList.Add("under");
                         }
                         if (childRPrNode.SelectNodes("w:color|w:highlight|w:shd", nsManager).Count > 0)
                         {
-                            inlineEmelentList.Add("color");
+                            inlineElementList.Add("color");
                         }
                         if (childRPrNode.SelectNodes("w:sz", nsManager).Count > 0)
                         {
-                            inlineEmelentList.Add("font");
+                            inlineElementList.Add("font");
                         }
                         if (childRPrNode.SelectNodes("w:strike", nsManager).Count > 0)
                         {
-                            inlineEmelentList.Add("strike");
+                            inlineElementList.Add("strike");
                         }
                         if (childRPrNode.SelectNodes(other, nsManager).Count > 0)
                         {
-                            inlineEmelentList.Add("other");
+                            inlineElementList.Add("other");
                         }
                     }
                 }
             }
             {
-                if (inlineEmelentList.Contains("italic") == false && childNode.SelectNodes("w:i", nsManager).Count > 0)
+                if (inlineElementList.Contains("italic") == false && childNode.SelectNodes("w:i", nsManager).Count > 0)
                 {
-                    inlineEmelentList.Add("italic");
+                    inlineElementList.Add("italic");
                 }
-                if (inlineEmelentList.Contains("bold") == false && childNode.SelectNodes("w:b", nsManager).Count > 0)
+                if (inlineElementList.Contains("bold") == false && childNode.SelectNodes("w:b", nsManager).Count > 0)
                 {
-                    inlineEmelentList.Add("bold");
+                    inlineElementList.Add("bold");
                 }
-                if (inlineEmelentList.Contains("under") == false && childNode.SelectNodes("w:u", nsManager).Count > 0)
+                if (inlineElementList.Contains("under") == false && childNode.SelectNodes("w:u", nsManager).Count > 0)
                 {
-                    inlineEmelentList.Add("under");
+                    inlineElementList.Add("under");
                 }
-                if (inlineEmelentList.Contains("color") == false && childNode.SelectNodes("w:color|w:highlight|w:shd", nsManager).Count > 0)
+                if (inlineElementList.Contains("color") == false && childNode.SelectNodes("w:color|w:highlight|w:shd", nsManager).Count > 0)
                 {
-                    inlineEmelentList.Add("color");
+                    inlineElementList.Add("color");
                 }
-                if (inlineEmelentList.Contains("font") == false && childNode.SelectNodes("w:sz", nsManager).Count > 0)
+                if (inlineElementList.Contains("font") == false && childNode.SelectNodes("w:sz", nsManager).Count > 0)
                 {
-                    inlineEmelentList.Add("font");
+                    inlineElementList.Add("font");
                 }
-                if (inlineEmelentList.Contains("strike") == false && childNode.SelectNodes("w:strike", nsManager).Count > 0)
+                if (inlineElementList.Contains("strike") == false && childNode.SelectNodes("w:strike", nsManager).Count > 0)
                 {
-                    inlineEmelentList.Add("strike");
+                    inlineElementList.Add("strike");
                 }
-                if (inlineEmelentList.Contains("other") == false && childNode.SelectNodes(other, nsManager).Count > 0)
+                if (inlineElementList.Contains("other") == false && childNode.SelectNodes(other, nsManager).Count > 0)
                 {
-                    inlineEmelentList.Add("other");
+                    inlineElementList.Add("other");
                 }
             }
         }
@@ -2294,12 +2294,12 @@ namespace OpenXMLConverter
             }
 
             // コメント                 cp:coreProperties/dc:description
-            XmlNode corePropsDesciption = coreFilePropertiesDocument.SelectSingleNode(
+            XmlNode corePropsDescription = coreFilePropertiesDocument.SelectSingleNode(
                 "cp:coreProperties/dc:description", nsManager);
-            if (corePropsDesciption != null && corePropsDesciption.InnerText.Trim() != "")
+            if (corePropsDescription != null && corePropsDescription.InnerText.Trim() != "")
             {
                 XmlNode dcDescriptionNode = CreateXmlNode(xmlDoc, "dc:description", XmlSchemas.dc, infoNode);
-                dcDescriptionNode.InnerText = corePropsDesciption.InnerText;
+                dcDescriptionNode.InnerText = corePropsDescription.InnerText;
             }
 
             // ------------------------------------
