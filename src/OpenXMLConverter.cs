@@ -532,13 +532,13 @@ namespace OpenXMLConverter
             // has that id. Callers use the empty string to mean no a element.
             if (rIdAttr != null && mainDocumentPart.HyperlinkRelationships != null)
             {
-                foreach (HyperlinkRelationship er in mainDocumentPart.HyperlinkRelationships)
+                foreach (HyperlinkRelationship relationship in mainDocumentPart.HyperlinkRelationships)
                 {
-                    if (er.Id == rIdAttr.Value)
+                    if (relationship.Id == rIdAttr.Value)
                     {
                         // OriginalString keeps the URI exactly as stored in the relationship,
                         // without normalizing it.
-                        uri = er.Uri.OriginalString;
+                        uri = relationship.Uri.OriginalString;
                         break;
                     }
                 }
@@ -587,20 +587,20 @@ namespace OpenXMLConverter
         {
             DocumentFormat.OpenXml.Packaging.EndnotesPart endnotesPart = this.mainDocumentPart.EndnotesPart;
             // Same lookup as for footnotes, against the endnotes part.
-            XmlDocument footnotesDocument = new XmlDocument();
-            footnotesDocument.XmlResolver = null;
+            XmlDocument endnotesDocument = new XmlDocument();
+            endnotesDocument.XmlResolver = null;
             if (endnotesPart == null)
             {
                 return "";
             }
-            footnotesDocument.Load(endnotesPart.GetStream());
-            XmlNode footnoteNode = footnotesDocument.SelectSingleNode(
+            endnotesDocument.Load(endnotesPart.GetStream());
+            XmlNode endnoteNode = endnotesDocument.SelectSingleNode(
                 string.Format("w:endnotes/w:endnote[@w:id='{0}']", id), nsManager);
-            if (footnoteNode == null)
+            if (endnoteNode == null)
             {
                 return "";
             }
-            return System.Security.SecurityElement.Escape(footnoteNode.InnerText.TrimStart());
+            return System.Security.SecurityElement.Escape(endnoteNode.InnerText.TrimStart());
         }
 
         //---------------------------------------------------------------------
@@ -1069,7 +1069,7 @@ namespace OpenXMLConverter
         /// <param name="newXmlDoc">新しいXMLドキュメント</param>
         /// <param name="innerXml">出力されるXMLの文字列</param>
         //---------------------------------------------------------------------
-        private void CreateInnerXml2(XmlNode rNode, ref XmlDocument newXmlDoc, ref string innerXml)
+        private void CreateInnerXmlForRun(XmlNode rNode, ref XmlDocument newXmlDoc, ref string innerXml)
         {
             XmlElement emElement = null;
             XmlNode rPrNode = rNode.SelectSingleNode("w:rPr", nsManager);
@@ -1314,7 +1314,7 @@ namespace OpenXMLConverter
                             XmlNodeList rNodesInRubyBase = rubyBaseNode.SelectNodes(".//w:r", nsManager);
                             foreach (XmlNode rNodeInRubyBase in rNodesInRubyBase)
                             {
-                                CreateInnerXml2(rNodeInRubyBase, ref newXmlDoc, ref innerXml);
+                                CreateInnerXmlForRun(rNodeInRubyBase, ref newXmlDoc, ref innerXml);
                             }
                             innerXml += "</rb>";
                         }
@@ -1327,7 +1327,7 @@ namespace OpenXMLConverter
                             {
                                 // Reading text is taken from w:t alone, so styling inside the ruby
                                 // reading is dropped. The base text keeps its styling through
-                                // CreateInnerXml2.
+                                // CreateInnerXmlForRun.
                                 XmlNode tNodeInRt = rNodeInRt.SelectSingleNode("w:t", nsManager);
                                 innerXml += tNodeInRt.InnerXml;
                             }
@@ -1339,7 +1339,7 @@ namespace OpenXMLConverter
                     else if (node.ParentNode.Name != "w:rt" && node.ParentNode.Name != "w:rubyBase")
                     {
                         // Ordinary runs, outside ruby, get their formatting chain and text here.
-                        CreateInnerXml2(node, ref newXmlDoc, ref innerXml);
+                        CreateInnerXmlForRun(node, ref newXmlDoc, ref innerXml);
                     }
 
                 }
@@ -1808,8 +1808,8 @@ namespace OpenXMLConverter
                             paraManage.TableOfContents = false;
                         }
                     }
-                    // A run is added even when it holds only field codes; CreateInnerXml2 then
-                    // emits nothing for it, since it has no w:t.
+                    // A run is added even when it holds only field codes; CreateInnerXmlForRun
+                    // then emits nothing for it, since it has no w:t.
                     rNodeList.Add(childNode);
                 }
 
@@ -2183,13 +2183,13 @@ namespace OpenXMLConverter
             XmlNodeList indexNodes = newXmlDoc.SelectNodes("//para[@type='index']");
             foreach (XmlNode indexNode in indexNodes)
             {
-                XmlAttribute paraType = indexNode.Attributes["idref"];
-                if (paraType != null)
+                XmlAttribute idrefAttribute = indexNode.Attributes["idref"];
+                if (idrefAttribute != null)
                 {
-                    string indexNodeIdref = paraType.Value;
+                    string indexNodeIdref = idrefAttribute.Value;
                     if (paraManage.BookmarkHt.ContainsKey(indexNodeIdref))
                     {
-                        paraType.Value = paraManage.BookmarkHt[indexNodeIdref].ToString();
+                        idrefAttribute.Value = paraManage.BookmarkHt[indexNodeIdref].ToString();
                     }
                 }
             }
@@ -2359,12 +2359,12 @@ namespace OpenXMLConverter
             }
 
             // 識別子                   cp:coreProperties/dc:identifier
-            XmlNode corePropsKeywords = coreFilePropertiesDocument.SelectSingleNode(
+            XmlNode corePropsIdentifier = coreFilePropertiesDocument.SelectSingleNode(
                 "cp:coreProperties/dc:identifier", nsManager);
-            if (corePropsKeywords != null && corePropsKeywords.InnerText.Trim() != "")
+            if (corePropsIdentifier != null && corePropsIdentifier.InnerText.Trim() != "")
             {
                 XmlNode dcIdentifierNode = CreateXmlNode(xmlDoc, "dc:identifier", XmlSchemas.dc, infoNode);
-                dcIdentifierNode.InnerText = corePropsKeywords.InnerText;
+                dcIdentifierNode.InnerText = corePropsIdentifier.InnerText;
             }
 
             // 関連ドキュメント         custom:Properties/custom:property[@name='リファレンス']
@@ -2507,7 +2507,7 @@ namespace OpenXMLConverter
                     XmlNodeList childRNodes = childNode.SelectNodes(".//w:r", nsManager);
                     foreach (XmlNode childRNode in childRNodes)
                     {
-                        CreateInnerXml2(childRNode, ref newXmlDoc, ref innerXml);
+                        CreateInnerXmlForRun(childRNode, ref newXmlDoc, ref innerXml);
                     }
                 }
             }
