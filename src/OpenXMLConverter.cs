@@ -2220,7 +2220,7 @@ namespace OpenXMLConverter
 
             // ExtendedFilePropertiesPart格納用のXMLドキュメント
             ExtendedFilePropertiesPart extendedFilePropertiesPart =
-                    documentPackage.ExtendedFilePropertiesPart as ExtendedFilePropertiesPart;
+                    documentPackage.ExtendedFilePropertiesPart;
             XmlDocument extendedFilePropertiesDocument = new XmlDocument();
             extendedFilePropertiesDocument.XmlResolver = null;
             if (extendedFilePropertiesPart != null)
@@ -2231,7 +2231,7 @@ namespace OpenXMLConverter
 
             // CustomFilePropertiesPart格納用のXMLドキュメント
             CustomFilePropertiesPart customFilePropertiesPart =
-                documentPackage.CustomFilePropertiesPart as CustomFilePropertiesPart;
+                documentPackage.CustomFilePropertiesPart;
             XmlDocument customFilePropertiesDocument = new XmlDocument();
             customFilePropertiesDocument.XmlResolver = null;
             if (customFilePropertiesPart != null)
